@@ -2800,6 +2800,52 @@ namespace PSTConverterWizard
 
                                         }
 
+                                        else if (iSavingType == 0)
+                                        {
+
+                                            folderInfo_Write.AddMessage(msg1);
+
+                                            exportedMessageCount++;
+
+                                        }
+
+                                        else if (iSavingType == 11 || iSavingType == 15 || iSavingType == 24)
+                                        {
+
+                                            Client.AppendMessage(parentFolder.Uri, eml);
+
+                                            exportedMessageCount++;
+
+                                        }
+
+                                        else if (mboxWriter != null)
+                                        {
+
+                                            mboxWriter.WriteMessage(eml);
+
+                                            exportedMessageCount++;
+
+                                        }
+
+                                        else
+                                        {
+
+                                            // Calendar folders of 9 and 23 keep their items in the separate directory. A name
+                                            // already taken falls back to a numbered one, as the failed-items copy does.
+                                            string strEmlFolderPath = blnIsCustomFolder ? customFolderPath : folderPath;
+
+                                            string strEmlFilePath = strEmlFolderPath + "\\" + GetMessageFileName(msg1, eml, handledMessageCount) + "<eml file extension>";
+
+                                            if (File.Exists(strEmlFilePath))
+
+                                                strEmlFilePath = strEmlFolderPath + "\\" + "<temp file prefix>" + handledMessageCount.ToString() + "<eml file extension>";
+
+                                            eml.Save(strEmlFilePath, SaveOptions.DefaultEml);
+
+                                            exportedMessageCount++;
+
+                                        }
+
                                         if (blnTempMsgSaved)
                                         {
 
