@@ -126,12 +126,10 @@ namespace PSTConverterWizard
                             if (iSavingType == 10 || (chkbox_RetainFolderStructure.Checked && (iSavingType == 11 || iSavingType == 24 || iSavingType == 21)))
                             {
 
-                                // String.Compare returns -1 only when the name sorts before the
-                                // literal, ignoring case. Names that sort after "Deleted Items" or
-                                // equal it, for example "Sent Items" itself, take the else branch,
-                                // where the name is dropped from the path and the folder is
-                                // deselected. This test is not an equality check.
-                                if (string.Compare(strFolderDisplayName, "Deleted Items", true) == -1 && string.Compare(strFolderDisplayName, "Sent Items", true) == -1 && string.Compare(strFolderDisplayName, "CP Sent Emails", true) == -1)
+                                // A folder named "Deleted Items", "Sent Items" or "CP Sent Emails",
+                                // in any case, takes the else branch, where the name is dropped
+                                // from the path and the folder is deselected.
+                                if (string.Compare(strFolderDisplayName, "Deleted Items", true) != 0 && string.Compare(strFolderDisplayName, "Sent Items", true) != 0 && string.Compare(strFolderDisplayName, "CP Sent Emails", true) != 0)
                                 {
 
 
@@ -1577,8 +1575,8 @@ namespace PSTConverterWizard
 
                             // Disk targets: a path segment is added with characters that are
                             // invalid in Windows file names replaced by '_'. When folders are
-                            // merged, names that sort at or after "Deleted Items" add no segment,
-                            // for the reason given at the selection step.
+                            // merged, "Deleted Items", "Sent Items" and "CP Sent Emails" add no
+                            // segment, as at the selection step.
                             if (!chkbox_MergeFolders.Checked)
                             {
 
@@ -1604,7 +1602,7 @@ namespace PSTConverterWizard
                             else
                             {
 
-                                if (string.Compare(strFolderDisplayName, "Deleted Items", true) == -1 && string.Compare(strFolderDisplayName, "Sent Items", true) == -1 && string.Compare(strFolderDisplayName, "CP Sent Emails", true) == -1)
+                                if (string.Compare(strFolderDisplayName, "Deleted Items", true) != 0 && string.Compare(strFolderDisplayName, "Sent Items", true) != 0 && string.Compare(strFolderDisplayName, "CP Sent Emails", true) != 0)
                                 {
 
                                     string strSafeFolderName = strFolderDisplayName;
@@ -2065,9 +2063,8 @@ namespace PSTConverterWizard
                         try
                         {
 
-                            // In parent-only or bundle mode all contents are read at once. The
-                            // outer loop still steps through the pages, so the same set can be
-                            // processed once for every 100 items.
+                            // In parent-only or bundle mode all contents are read at once, so
+                            // the outer loop ends after this one pass.
                             if (blnParentFolderOnly || chkbox_SelecteBundles.Checked)
                             {
 
@@ -2076,6 +2073,8 @@ namespace PSTConverterWizard
                                 Parent_Folder_Name(folderInfo.DisplayName);
 
                                 infoCollection = folderInfo.GetContents(true);
+
+                                messageCountStepped = messagesCount;
 
                             }
 
