@@ -231,7 +231,7 @@ namespace PSTConverterWizard
 
         }
 
-        private void btn_Stop_Click(object sender, EventArgs e)
+        internal void btn_Stop_Click(object sender, EventArgs e)
         {
 
             blnStopPressed = true;
