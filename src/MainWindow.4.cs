@@ -1808,13 +1808,13 @@ namespace PSTConverterWizard
 
                                     }
 
-                                    // The MBOX file sits at the folder path itself. The "Mbox"
-                                    // subdirectory is created next to it, and its path is what
+                                    // The MBOX file sits at the folder path itself. The "_Mbox"
+                                    // directory is created next to it, and its path is what
                                     // folderPath becomes for this folder's children. An existing
                                     // file is appended to and not overwritten.
                                     string folderparentPath = parentPath + '\\' + strMboxFolderName;
 
-                                    folderPath = folderPath + "\\" + "Mbox";
+                                    folderPath = folderPath + '_' + "Mbox";
 
                                     Global_MBoxFolderPath = folderparentPath;
 
