@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MailKit;
 using MailKit.Security;
 using MimeKit;
 using StandIns;
