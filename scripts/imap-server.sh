@@ -9,6 +9,7 @@ D=${IMAP_DIR:-/tmp/pstconv-dovecot}
 case "$1" in
 start)
     mkdir -p "$D/run" "$D/state"
+    chmod 755 "$D"
     install -d -o mail -g mail "$D/mail"
     echo 'tester:{PLAIN}secret' > "$D/users"
     cat > "$D/dovecot.conf" <<CONF
