@@ -57,7 +57,12 @@ CONF
     exit 1
     ;;
 stop)
-    kill "$(cat "$D/dovecot.pid")"
+    PID=$(cat "$D/dovecot.pid")
+    kill "$PID"
+    for i in $(seq 1 50); do
+        kill -0 "$PID" 2>/dev/null || break
+        sleep 0.2
+    done
     rm -f "$D/dovecot.pid"
     ;;
 *)

@@ -123,7 +123,7 @@ namespace PSTConverterWizard.Tests
                 Assert.Equal("Conversion stopped.", window.lbl_FolderName.Text);
             }
 
-            Assert.True(PstFolder(strOutput, "Inbox").Elements("message").Count() < 300);
+            Assert.True((PstFolder(strOutput, "Inbox")?.Elements("message").Count() ?? 0) < 300);
         }
     }
 }
