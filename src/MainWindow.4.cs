@@ -532,7 +532,7 @@ namespace PSTConverterWizard
 
                                             if (folderPathByName.IndexOf(strInbox + "\\", StringComparison.OrdinalIgnoreCase) != -1)
 
-                                                folderPathByName = folderPathByName.Replace(strInbox + "\\", "");
+                                                folderPathByName = folderPathByName.Remove(folderPathByName.IndexOf(strInbox + "\\", StringComparison.OrdinalIgnoreCase), strInbox.Length + 1);
 
 
 
@@ -554,7 +554,7 @@ namespace PSTConverterWizard
 
                                             if (folderPathByName.IndexOf(strDeletedItems + "\\", StringComparison.OrdinalIgnoreCase) != -1)
 
-                                                folderPathByName = folderPathByName.Replace(strDeletedItems + "\\", "");
+                                                folderPathByName = folderPathByName.Remove(folderPathByName.IndexOf(strDeletedItems + "\\", StringComparison.OrdinalIgnoreCase), strDeletedItems.Length + 1);
 
 
 
@@ -576,7 +576,7 @@ namespace PSTConverterWizard
 
                                             if (folderPathByName.IndexOf(strDrafts + "\\", StringComparison.OrdinalIgnoreCase) != -1)
 
-                                                folderPathByName = folderPathByName.Replace(strDrafts + "\\", "");
+                                                folderPathByName = folderPathByName.Remove(folderPathByName.IndexOf(strDrafts + "\\", StringComparison.OrdinalIgnoreCase), strDrafts.Length + 1);
 
 
 
@@ -598,7 +598,7 @@ namespace PSTConverterWizard
 
                                             if (folderPathByName.IndexOf(strSentItems + "\\", StringComparison.OrdinalIgnoreCase) != -1)
 
-                                                folderPathByName = folderPathByName.Replace(strSentItems + "\\", "");
+                                                folderPathByName = folderPathByName.Remove(folderPathByName.IndexOf(strSentItems + "\\", StringComparison.OrdinalIgnoreCase), strSentItems.Length + 1);
 
 
 

@@ -31,12 +31,13 @@ namespace PSTConverterWizard.Tests
         public void RetainStructureMapsWellKnownFoldersAndMakesCustomOnesUnderTheRoot()
         {
             string strMailbox = ConvertToMailbox(11, w => w.chkbox_RetainFolderStructure.Checked = true,
-                new[] { "Inbox - 2 bytes", "Drafts - 1 bytes", "Archive - 1 bytes" },
-                Folder("Inbox", "IPF.Note", Message("a@example.com", "One"), Message("a@example.com", "Two")),
+                new[] { "Inbox - 2 bytes", "Inbox - 2 bytes\\Projects - 1 bytes", "Drafts - 1 bytes", "Archive - 1 bytes" },
+                Folder("Inbox", "IPF.Note", Message("a@example.com", "One"), Message("a@example.com", "Two"), Folder("Projects", "IPF.Note", Message("a@example.com", "Plan"))),
                 Folder("Drafts", "IPF.Note", Message("a@example.com", "Draft")),
                 Folder("Archive", "IPF.Note", Message("a@example.com", "Old")));
 
             Assert.Equal(2, ItemCount(strMailbox, "Inbox"));
+            Assert.Equal(1, ItemCount(strMailbox, "Inbox", "Projects"));
             Assert.Equal(1, ItemCount(strMailbox, "Drafts"));
             Assert.Equal(1, ItemCount(strMailbox, "Archive"));
         }
