@@ -56,7 +56,14 @@ namespace StandIns
             foreach (string strName in path.Split(separator))
             {
                 strFullName = strFullName.Length == 0 ? strName : strFullName + separator + strName;
-                folder = Exists(client, strFullName) ? client.GetFolder(strFullName) : folder.Create(strName, true);
+                try
+                {
+                    folder = client.GetFolder(strFullName);
+                }
+                catch (FolderNotFoundException)
+                {
+                    folder = folder.Create(strName, true);
+                }
             }
             return folder;
         }
