@@ -1966,8 +1966,8 @@ namespace PSTConverterWizard
                         {
 
                             // With the filter wizard on, the item-type checkboxes decide whether
-                            // this folder's items are copied at all. Returning here also skips the
-                            // recursion into subfolders.
+                            // this folder's items are copied at all. Its subfolders are walked
+                            // either way.
                             if (chkbox_Emails.Checked || chkbox_Calendars.Checked || chkbox_Contacts.Checked)
                             {
 
@@ -2014,7 +2014,7 @@ namespace PSTConverterWizard
 
                                 if (!blnFolderTypeSelected)
 
-                                    return;
+                                    blnIsCheckedSelectedFolder = false;
 
                             }
 
@@ -2040,7 +2040,7 @@ namespace PSTConverterWizard
 
                     // Contents are read in pages of 100. With an Office 365 account, processing
                     // stops after 25 items per folder.
-                    for (; messageCountStepped < messagesCount; messageCountStepped += 100)
+                    for (; blnIsCheckedSelectedFolder && messageCountStepped < messagesCount; messageCountStepped += 100)
                     {
 
                         if (blnStopPressed || handledMessageCount >= 25 && blnGlobalOffice365Account)

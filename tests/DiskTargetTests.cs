@@ -102,6 +102,25 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
+        public void FilterWizardStillConvertsASelectedTypeBelowAFolderOfAnotherType()
+        {
+            string strDirectory = NewDirectory();
+            string strSource = WritePst(strDirectory, Folder("Inbox", "IPF.Note", Message("a@example.com", "Mail"),
+                Folder("Meetings", "IPF.Appointment", Message("erin@example.com", "Standup"))));
+            string strOutput = Path.Combine(strDirectory, "out");
+
+            using (MainWindow window = Window(strSource, 1, strOutput, "Inbox - 1 bytes", "Inbox - 1 bytes\\Meetings - 1 bytes"))
+            {
+                window.parentFolderSet_MainWizard.Checked = true;
+                window.chkbox_Calendars.Checked = true;
+                Convert(window);
+            }
+
+            Assert.Empty(Directory.GetFiles(Path.Combine(strOutput, "Inbox")));
+            Assert.True(File.Exists(Path.Combine(strOutput, "Inbox", "Meetings", "Standup" + EmlExtension)));
+        }
+
+        [Fact]
         public void RemoveBadCharactersCleansFolderNames()
         {
             string strDirectory = NewDirectory();
