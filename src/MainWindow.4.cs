@@ -2531,6 +2531,10 @@ namespace PSTConverterWizard
 
                                                             clientImapTarget.SecurityOptions = SecurityOptions.Auto;
 
+                                                            // As at the folder step, later folders take the
+                                                            // reconnected client and not the disposed one.
+                                                            clientImapTarget_Global = clientImapTarget;
+
                                                         }
                                                         catch
                                                         {

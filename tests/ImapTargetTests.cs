@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Security;
@@ -34,12 +37,47 @@ namespace PSTConverterWizard.Tests
             string strDirectory = NewDirectory();
             string strSource = WritePst(strDirectory, Folder(top, "IPF.Note", Message("a@example.com", "One"), Message("b@example.com", "Two"),
                 Folder("Projects", "IPF.Note", Message("c@example.com", "Three"))));
-            MainWindow window = Window(strSource, 21, strDirectory, tickedPaths.Length > 0 ? tickedPaths : new[] { top + " - 2 bytes", top + " - 2 bytes\\Projects - 1 bytes" });
+            return Account(Window(strSource, 21, strDirectory, tickedPaths.Length > 0 ? tickedPaths : new[] { top + " - 2 bytes", top + " - 2 bytes\\Projects - 1 bytes" }));
+        }
+
+        private static MainWindow Account(MainWindow window)
+        {
             window.txtbox_Server.Text = "127.0.0.1";
             window.txtbox_Port.Text = "1143";
             window.txtbox_UserName.Text = "tester";
             window.txtbox_Password.Text = "secret";
             return window;
+        }
+
+        /// <summary>Converts, answering each message box the run shows with the next answer (the last for any
+        /// more); returns how many it showed.</summary>
+        private static int ConvertAnswering(MainWindow window, params DialogResult[] answers)
+        {
+            Thread worker = window.StartConversion();
+            Assert.NotNull(worker);
+            List<Form> answered = new List<Form>();
+            DateTime deadline = DateTime.Now.AddMinutes(2);
+            while (worker.IsAlive)
+            {
+                Assert.True(DateTime.Now < deadline);
+                Form[] forms;
+                try
+                {
+                    forms = Application.OpenForms.Cast<Form>().ToArray();
+                }
+                catch (InvalidOperationException)
+                {
+                    continue;
+                }
+                foreach (Form box in forms.Where(f => f != window && f.Text == window.Text && f.IsHandleCreated && f.Visible && !answered.Contains(f)))
+                {
+                    DialogResult answer = answers[Math.Min(answered.Count, answers.Length - 1)];
+                    answered.Add(box);
+                    box.BeginInvoke(new Action(() => box.DialogResult = answer));
+                }
+                Thread.Sleep(50);
+            }
+            return answered.Count;
         }
 
         private static string UniqueName(string prefix)
@@ -122,6 +160,22 @@ namespace PSTConverterWizard.Tests
                 Assert.Equal(1, MessageCount(client, strTop + "/Projects"));
                 Assert.DoesNotContain(client.GetFolders(client.PersonalNamespaces[0]), f => f.FullName.Contains("_Projects"));
             }
+        }
+
+        [Fact]
+        public void RetryAfterAFailedUploadKeepsTheNewConnectionForLaterFolders()
+        {
+            string strGood = UniqueName("Good");
+            string strDirectory = NewDirectory();
+            // The server refuses a '.' in a folder name, so the first folder's upload fails.
+            string strSource = WritePst(strDirectory, Folder("Bad.Name", "IPF.Note", Message("a@example.com", "One")), Folder(strGood, "IPF.Note", Message("b@example.com", "Two")));
+            int iAsked;
+            using (MainWindow window = Account(Window(strSource, 21, strDirectory, "Bad.Name - 1 bytes", strGood + " - 1 bytes")))
+                iAsked = ConvertAnswering(window, DialogResult.Retry, DialogResult.Ignore);
+
+            Assert.Equal(2, iAsked);
+            using (ImapClient client = Server())
+                Assert.Equal(1, MessageCount(client, strGood));
         }
 
         [Fact]
