@@ -2948,6 +2948,12 @@ namespace PSTConverterWizard
 
                 }
 
+                // Type 12 opens its MBOX file for every selected folder, so one whose items were
+                // not copied above closes it here.
+                if (fileStream != null)
+
+                    fileStream.Close();
+
                 if (!folderInfo.HasSubFolders)
                 {
 
