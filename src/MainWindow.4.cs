@@ -2979,10 +2979,9 @@ namespace PSTConverterWizard
                         try
                         {
 
-                            // The subfolder is looked up again by name to get a fresh handle. If
-                            // that throws, the enumerated entry is used. With duplicate names, the
-                            // lookup can return the first sibling of that name each time.
-                            FolderInfo subFolder = folderInfo.GetSubFolder(subFolderInfo.DisplayName);
+                            // The enumerated entry itself is walked: a lookup by name would give
+                            // the first sibling of that name for each sibling sharing it.
+                            FolderInfo subFolder = subFolderInfo;
 
                             // folderPath and folderInfo_Write are passed by value, so each child
                             // builds its own path starting from this folder's target.

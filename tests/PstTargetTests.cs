@@ -81,6 +81,21 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
+        public void SiblingFoldersWithTheSameNameAreEachConverted()
+        {
+            string strDirectory = NewDirectory();
+            string strSource = WritePst(strDirectory, Folder("Inbox", "IPF.Note",
+                Folder("Sub", "IPF.Note", Message("a@example.com", "First")),
+                Folder("Sub", "IPF.Note", Message("b@example.com", "Second"), Message("b@example.com", "Third"))));
+            string strOutput = Path.Combine(strDirectory, "out.pst");
+
+            using (MainWindow window = Window(strSource, 0, strOutput, "Inbox - 0 bytes\\Sub - 1 bytes", "Inbox - 0 bytes\\Sub - 2 bytes"))
+                Convert(window);
+
+            Assert.Equal(new[] { 1, 2 }, PstFolder(strOutput, "Inbox").Elements("folder").Select(f => f.Elements("message").Count()).ToArray());
+        }
+
+        [Fact]
         public void CopiesItemsOnlyForTickedFoldersNotTheirAncestors()
         {
             string strDirectory = NewDirectory();
