@@ -81,6 +81,22 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
+        public void ReadingEachFoldersItemsAtOnceCopiesEachItemOnce()
+        {
+            string strDirectory = NewDirectory();
+            string strSource = WritePst(strDirectory, Folder("Inbox", "IPF.Note", Enumerable.Range(0, 150).Select(i => Message("a@example.com", "M" + i)).ToArray()));
+            string strOutput = Path.Combine(strDirectory, "out.pst");
+
+            using (MainWindow window = Window(strSource, 0, strOutput, "Inbox - 150 bytes"))
+            {
+                window.chkbox_SelecteBundles.Checked = true;
+                Convert(window);
+            }
+
+            Assert.Equal(150, PstFolder(strOutput, "Inbox").Elements("message").Count());
+        }
+
+        [Fact]
         public void SiblingFoldersWithTheSameNameAreEachConverted()
         {
             string strDirectory = NewDirectory();
