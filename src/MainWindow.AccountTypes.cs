@@ -12,7 +12,7 @@ namespace PSTConverterWizard
         {
             // Any value other than 0 to 7 matches no case, so all seven ref arguments keep
             // whatever the caller passed in. Callers should set usable defaults before the call.
-            switch (c2c5d939ff765ee40ecbe07216d9fcaf2)
+            switch (iAccountType)
             {
                 case 0:
                     heading = ProtectedStrings.Get(28595);

@@ -19,7 +19,7 @@ namespace PSTConverterWizard
 
         private static readonly string[] strTargetTypeNames = { "PST file", "Folders with EML files", "MBOX file per folder", "MBOX files with an Mbox folder for subfolders", "Folders, calendars apart", "Folders, calendars apart, no contact folders", "Calendars only", "Contacts only", "OPIM folders", "IMAP server", "Exchange, structure retained", "Exchange, under a folder path", "Office 365" };
 
-        private int c2c5d939ff765ee40ecbe07216d9fcaf2;
+        private int iAccountType;
 
         private string strInstallationPath;
 
@@ -105,7 +105,7 @@ namespace PSTConverterWizard
 
                 string heading = string.Empty, description = string.Empty, firstField = string.Empty, secondField = string.Empty, extraField = string.Empty, thirdField = string.Empty, footer = string.Empty;
 
-                c2c5d939ff765ee40ecbe07216d9fcaf2 = i;
+                iAccountType = i;
 
                 GetAccountTypeTexts(ref heading, ref description, ref firstField, ref secondField, ref extraField, ref thirdField, ref footer);
 
@@ -120,7 +120,7 @@ namespace PSTConverterWizard
         private void cmb_AccountType_SelectedIndexChanged(object sender, EventArgs e)
         {
 
-            c2c5d939ff765ee40ecbe07216d9fcaf2 = cmb_AccountType.SelectedIndex;
+            iAccountType = cmb_AccountType.SelectedIndex;
 
             string heading = string.Empty, description = string.Empty, firstField = string.Empty, secondField = string.Empty, extraField = string.Empty, thirdField = string.Empty, footer = string.Empty;
 
