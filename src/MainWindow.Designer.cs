@@ -11,7 +11,7 @@ namespace PSTConverterWizard
         internal ComboBox cmb_TargetType;
         internal TextBox txtbox_SavingPath;
         internal CheckBox chkbox_MaintainHierarchy;
-        internal CheckBox chkBoxSkipCalendarsOverOneYear;
+        internal CheckBox chkBoxSplitPstBySize;
         internal TextBox txtbox_SplitSize;
         internal CheckBox chkbox_RetainFolderStructure;
         internal CheckBox chkbox_MergeFolders;
@@ -78,7 +78,7 @@ namespace PSTConverterWizard
             Place(new Label(), "lbl_SavingPath", "Saving path (output PST file or folder)", 400, 60, 290, 20);
             this.txtbox_SavingPath = Place(new TextBox(), "txtbox_SavingPath", "", 400, 80, 290, 22);
             this.chkbox_MaintainHierarchy = Place(new CheckBox(), "chkbox_MaintainHierarchy", "Keep the folder hierarchy (PST)", 400, 110, 290, 22);
-            this.chkBoxSkipCalendarsOverOneYear = Place(new CheckBox(), "chkBoxSkipCalendarsOverOneYear", "Split the PST past (KB)", 400, 135, 190, 22);
+            this.chkBoxSplitPstBySize = Place(new CheckBox(), "chkBoxSplitPstBySize", "Split the PST past (KB)", 400, 135, 190, 22);
             this.txtbox_SplitSize = Place(new TextBox(), "txtbox_SplitSize", "", 595, 135, 95, 22);
             this.chkbox_RetainFolderStructure = Place(new CheckBox(), "chkbox_RetainFolderStructure", "Retain the folder structure", 400, 160, 290, 22);
             this.chkbox_MergeFolders = Place(new CheckBox(), "chkbox_MergeFolders", "Merge folders", 400, 185, 290, 22);

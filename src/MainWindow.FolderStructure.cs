@@ -2051,7 +2051,7 @@ namespace PSTConverterWizard
 
                         // CheckPstSize may replace folderInfo_Write, which is passed by ref,
                         // before each page is read.
-                        if (chkBoxSkipCalendarsOverOneYear.Checked)
+                        if (chkBoxSplitPstBySize.Checked)
                         {
 
                             CheckPstSize(ref folderInfo_Write, strTreePath, strCurrentFolder, folderInfo);

@@ -69,7 +69,7 @@ namespace PSTConverterWizard.Tests
 
             using (MainWindow window = Window(strSource, 0, strOutput, "First - 1 bytes", "Second - 1 bytes"))
             {
-                window.chkBoxSkipCalendarsOverOneYear.Checked = true;
+                window.chkBoxSplitPstBySize.Checked = true;
                 window.txtbox_SplitSize.Text = "1";
                 Convert(window);
             }
