@@ -2106,7 +2106,7 @@ namespace PSTConverterWizard
 
                                     MailMessage eml = null;
 
-                                    MapiMessage msg1 = pst.ExtractMessage(info);
+                                    MapiMessage msg = pst.ExtractMessage(info);
 
                                     // If direct conversion fails, the message is saved as a
                                     // Unicode MSG file in the temp directory and loaded back as
@@ -2119,7 +2119,7 @@ namespace PSTConverterWizard
 
                                         conversionOptions.ConvertAsTnef = false;
 
-                                        eml = msg1.ToMailMessage(conversionOptions);
+                                        eml = msg.ToMailMessage(conversionOptions);
 
                                     }
                                     catch (Exception)
@@ -2131,7 +2131,7 @@ namespace PSTConverterWizard
 
                                         strTempMsgPath = strTempMsgPath + "<temp file prefix>" + "_" + handledMessageCount.ToString() + "<msg file extension>";
 
-                                        msg1.Save(strTempMsgPath, SaveOptions.DefaultMsgUnicode);
+                                        msg.Save(strTempMsgPath, SaveOptions.DefaultMsgUnicode);
 
                                         MsgLoadOptions loadOptions = new MsgLoadOptions();
 
@@ -2151,17 +2151,17 @@ namespace PSTConverterWizard
 
                                             if (folderInfo.ContainerClass == "IPF.Contact")
                                             {
-                                                strSubject = msg1.Subject;
+                                                strSubject = msg.Subject;
 
                                             }
                                             else if (folderInfo.ContainerClass == "IPF.Appointment")
                                             {
-                                                strSubject = msg1.Subject;
+                                                strSubject = msg.Subject;
 
                                             }
                                             else if (folderInfo.ContainerClass == "IPF.Task")
                                             {
-                                                strSubject = msg1.Subject;
+                                                strSubject = msg.Subject;
                                             }
 
                                             else
@@ -2227,12 +2227,12 @@ namespace PSTConverterWizard
                                                 // converted message is used instead.
                                                 try
                                                 {
-                                                    day = msg1.DeliveryTime.Day.ToString();
-                                                    month = msg1.DeliveryTime.Month.ToString();
-                                                    year = msg1.DeliveryTime.Year.ToString();
-                                                    hour = msg1.DeliveryTime.Hour.ToString();
-                                                    minute = msg1.DeliveryTime.Minute.ToString();
-                                                    second = msg1.DeliveryTime.Second.ToString();
+                                                    day = msg.DeliveryTime.Day.ToString();
+                                                    month = msg.DeliveryTime.Month.ToString();
+                                                    year = msg.DeliveryTime.Year.ToString();
+                                                    hour = msg.DeliveryTime.Hour.ToString();
+                                                    minute = msg.DeliveryTime.Minute.ToString();
+                                                    second = msg.DeliveryTime.Second.ToString();
                                                 }
                                                 catch
                                                 {
@@ -2270,7 +2270,7 @@ namespace PSTConverterWizard
 
                                             else
 
-                                                blnItemMatchesFilter = IsItemMatchingFilter(msg1, eml.From.ToString(), eml.Date);
+                                                blnItemMatchesFilter = IsItemMatchingFilter(msg, eml.From.ToString(), eml.Date);
 
                                         }
                                         catch
@@ -2661,7 +2661,7 @@ namespace PSTConverterWizard
 
                                                                 }
 
-                                                                string strMessageFileName = GetMessageFileName(msg1, eml, handledMessageCount);
+                                                                string strMessageFileName = GetMessageFileName(msg, eml, handledMessageCount);
 
                                                                 string strFailedFilePath = strFailedFolderPath + "\\" + strMessageFileName + "<eml file extension>";
 
@@ -2806,7 +2806,7 @@ namespace PSTConverterWizard
                                         else if (iSavingType == 0)
                                         {
 
-                                            folderInfo_Write.AddMessage(msg1);
+                                            folderInfo_Write.AddMessage(msg);
 
                                             exportedMessageCount++;
 
@@ -2837,7 +2837,7 @@ namespace PSTConverterWizard
                                             // already taken falls back to a numbered one, as the failed-items copy does.
                                             string strEmlFolderPath = blnIsCustomFolder ? customFolderPath : folderPath;
 
-                                            string strEmlFilePath = strEmlFolderPath + "\\" + GetMessageFileName(msg1, eml, handledMessageCount) + "<eml file extension>";
+                                            string strEmlFilePath = strEmlFolderPath + "\\" + GetMessageFileName(msg, eml, handledMessageCount) + "<eml file extension>";
 
                                             if (File.Exists(strEmlFilePath))
 
