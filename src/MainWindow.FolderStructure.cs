@@ -232,9 +232,7 @@ namespace PSTConverterWizard
                                             if (folderInfo.ContainerClass.IndexOf("IPF.Contact", 0) == 0)
                                             {
 
-                                                FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strPath, "IPF.Contact");
-
-                                                folderInfo_Write = folderInfo_WriteChildNew;
+                                                folderInfo_Write = folderInfo_Write.AddSubFolder(strPath, "IPF.Contact");
                                             }
 
                                             else
@@ -243,17 +241,13 @@ namespace PSTConverterWizard
                                                 if (folderInfo.ContainerClass == "IPF.Appointment")
                                                 {
 
-                                                    FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strPath, "IPF.Appointment");
-
-                                                    folderInfo_Write = folderInfo_WriteChildNew;
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(strPath, "IPF.Appointment");
                                                 }
 
                                                 else
                                                 {
 
-                                                    FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strPath);
-
-                                                    folderInfo_Write = folderInfo_WriteChildNew;
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(strPath);
 
                                                 }
 
@@ -309,9 +303,7 @@ namespace PSTConverterWizard
                             if (folderInfo.ContainerClass.IndexOf("IPF.Contact", 0) == 0)
                             {
 
-                                FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strFolderDisplayName, "IPF.Contact");
-
-                                folderInfo_Write = folderInfo_WriteChildNew;
+                                folderInfo_Write = folderInfo_Write.AddSubFolder(strFolderDisplayName, "IPF.Contact");
                             }
 
                             else
@@ -320,17 +312,13 @@ namespace PSTConverterWizard
                                 if (folderInfo.ContainerClass == "IPF.Appointment")
                                 {
 
-                                    FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strFolderDisplayName, "IPF.Appointment");
-
-                                    folderInfo_Write = folderInfo_WriteChildNew;
+                                    folderInfo_Write = folderInfo_Write.AddSubFolder(strFolderDisplayName, "IPF.Appointment");
                                 }
 
                                 else
                                 {
 
-                                    FolderInfo folderInfo_WriteChildNew = folderInfo_Write.AddSubFolder(strFolderDisplayName);
-
-                                    folderInfo_Write = folderInfo_WriteChildNew;
+                                    folderInfo_Write = folderInfo_Write.AddSubFolder(strFolderDisplayName);
 
                                 }
 
