@@ -1800,11 +1800,9 @@ namespace PSTConverterWizard
                                     // directory is created next to it, and its path is what
                                     // folderPath becomes for this folder's children. An existing
                                     // file is appended to and not overwritten.
-                                    string folderparentPath = parentPath + '\\' + strMboxFolderName;
+                                    Global_MBoxFilePath = parentPath + '\\' + strMboxFolderName;
 
                                     folderPath = folderPath + '_' + "Mbox";
-
-                                    Global_MBoxFolderPath = folderparentPath;
 
                                     if (!Directory.Exists(folderPath))
                                     {
@@ -1815,10 +1813,10 @@ namespace PSTConverterWizard
 
 
 
-                                    if (!File.Exists(Global_MBoxFolderPath))
+                                    if (!File.Exists(Global_MBoxFilePath))
                                     {
 
-                                        fileStream = new FileStream(Global_MBoxFolderPath, FileMode.Create, FileAccess.Write);
+                                        fileStream = new FileStream(Global_MBoxFilePath, FileMode.Create, FileAccess.Write);
 
                                         mboxWriter = new MboxrdStorageWriter(fileStream, false);
 
@@ -1827,7 +1825,7 @@ namespace PSTConverterWizard
                                     else
                                     {
 
-                                        fileStream = new FileStream(Global_MBoxFolderPath, FileMode.Append, FileAccess.Write);
+                                        fileStream = new FileStream(Global_MBoxFilePath, FileMode.Append, FileAccess.Write);
 
                                         mboxWriter = new MboxrdStorageWriter(fileStream, false);
 

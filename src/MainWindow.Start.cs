@@ -75,7 +75,7 @@ namespace PSTConverterWizard
 
         private string strCurrentFolderName_Global = string.Empty;
 
-        private string Global_MBoxFolderPath = string.Empty;
+        private string Global_MBoxFilePath = string.Empty;
 
         private string strParentFolderName = string.Empty;
 
