@@ -1889,13 +1889,9 @@ namespace PSTConverterWizard
                     try
                     {
 
-                        string strfolderNameTemp = strCurrentFolder;
-
                         // Progress text. The fixed prefix is shown in front of the current folder
                         // path.
-                        string strFolderName07 = "...\\Morning/Scheduled Importing.pst>" + strfolderNameTemp;
-
-                        SetTextFolderName(strFolderName07);
+                        SetTextFolderName("...\\Morning/Scheduled Importing.pst>" + strCurrentFolder);
 
                     }
                     catch
@@ -2922,9 +2918,7 @@ namespace PSTConverterWizard
                     try
                     {
 
-                        string strFolderName02 = "Total Items Exported" + "\nTotal Items: " + exportedMessageCount.ToString() + "/" + messagesCount.ToString();
-
-                        SetTextFolderName(strFolderName02);
+                        SetTextFolderName("Total Items Exported" + "\nTotal Items: " + exportedMessageCount.ToString() + "/" + messagesCount.ToString());
 
                     }
                     catch
@@ -2965,13 +2959,9 @@ namespace PSTConverterWizard
                         try
                         {
 
-                            // The enumerated entry itself is walked: a lookup by name would give
-                            // the first sibling of that name for each sibling sharing it.
-                            FolderInfo subFolder = subFolderInfo;
-
                             // folderPath and folderInfo_Write are passed by value, so each child
                             // builds its own path starting from this folder's target.
-                            ReadFolderStructure(iSavingType, subFolder, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImapTarget, clientImapTargetChilkat, clientImapTargetX);
+                            ReadFolderStructure(iSavingType, subFolderInfo, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImapTarget, clientImapTargetChilkat, clientImapTargetX);
 
                         }
                         catch
