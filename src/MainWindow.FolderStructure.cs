@@ -366,7 +366,7 @@ namespace PSTConverterWizard
                                 // The retain-structure mapping applies only to 11 and 24. Type 15
                                 // always takes the flat path under ExchangeContactsPathValue
                                 // further down.
-                                if (chkbox_RetainFolderStructure.Checked && (iSavingType == 11 || (iSavingType == 24)))
+                                if (chkbox_RetainFolderStructure.Checked && (iSavingType == 11 || iSavingType == 24))
                                 {
 
                                     // These lower-case default names are used as path segments
@@ -2165,9 +2165,9 @@ namespace PSTConverterWizard
                                                 try
                                                 {
 
-                                                    if (eml.Subject.ToString().Length > 0)
+                                                    if (eml.Subject.Length > 0)
                                                     {
-                                                        subject = eml.Subject.ToString();
+                                                        subject = eml.Subject;
                                                         subject = subject.Replace(":", "_");
                                                         subject = subject.Replace("*", "_");
                                                         subject = subject.Replace("?", "_");
@@ -2186,9 +2186,9 @@ namespace PSTConverterWizard
                                                 }
                                                 try
                                                 {
-                                                    if ((eml.From).ToString().Length > 0)
+                                                    if (eml.From.ToString().Length > 0)
                                                     {
-                                                        emailDisplay = (eml.From).ToString();
+                                                        emailDisplay = eml.From.ToString();
                                                         emailDisplay = emailDisplay.Replace(":", "_");
                                                         emailDisplay = emailDisplay.Replace("*", "_");
                                                         emailDisplay = emailDisplay.Replace("?", "_");
@@ -2865,7 +2865,7 @@ namespace PSTConverterWizard
                             // rest of the PST unless only parent folders or bundles are being
                             // processed. Any other read error only ends the page loop for this
                             // folder.
-                            if ((ex.Message.ToLower().Contains("required permission") && !blnParentFolderOnly) && !chkbox_SelecteBundles.Checked)
+                            if (ex.Message.ToLower().Contains("required permission") && !blnParentFolderOnly && !chkbox_SelecteBundles.Checked)
                             {
                                 blnFolderAccessError = true;
 
