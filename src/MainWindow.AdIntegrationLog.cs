@@ -3,10 +3,6 @@ using System.Windows.Forms;
 
 using System.IO;
 
-using MailBee.Mime;
-using MailBee.ImapMail;
-using ImapStore = MailBee.ImapMail.Imap;
-
 namespace PSTConverterWizard
 {
     public partial class MainWindow : Form
@@ -20,8 +16,8 @@ namespace PSTConverterWizard
             try
             {
                 // For Advertising Integration   
-               StreamWriter log;
-                 FileStream fs = null;
+                StreamWriter log;
+                FileStream fs = null;
                 FileInfo logFileInfo;
                 // No separator is added, so strInstallationPath must end with one; "C:\App\" gives
                 // "C:\App\PSTConv_AdInt.dat".
