@@ -967,16 +967,16 @@ namespace PSTConverterWizard
 
                                             string correctFolderPath = folderPathByName.Replace("\\", "/");
 
-                                            string strContactsPath = ExchangeContactsPathValue + "/" + correctFolderPath;
+                                            string strCalendarPath = ExchangeContactsPathValue + "/" + correctFolderPath;
 
-                                            Client.FolderExists(WellKnownFolder.CalendarUri, strContactsPath, out parentFolder);
+                                            Client.FolderExists(WellKnownFolder.CalendarUri, strCalendarPath, out parentFolder);
 
                                             if (parentFolder == null)
                                             {
 
                                                 Client.UseSlashAsFolderSeparator = false;
 
-                                                parentFolder = Client.CreateFolder(WellKnownFolder.CalendarUri, strContactsPath, ExchangeFolderType.Appointment);
+                                                parentFolder = Client.CreateFolder(WellKnownFolder.CalendarUri, strCalendarPath, ExchangeFolderType.Appointment);
 
                                                 Client.UseSlashAsFolderSeparator = true;
 
