@@ -2956,20 +2956,9 @@ namespace PSTConverterWizard
                     foreach (FolderInfo subFolderInfo in folderInfo.GetSubFolders())
                     {
 
-                        try
-                        {
-
-                            // folderPath and folderInfo_Write are passed by value, so each child
-                            // builds its own path starting from this folder's target.
-                            ReadFolderStructure(iSavingType, subFolderInfo, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImapTarget, clientImapTargetChilkat, clientImapTargetX);
-
-                        }
-                        catch
-                        {
-
-                            ReadFolderStructure(iSavingType, subFolderInfo, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImapTarget, clientImapTargetChilkat, clientImapTargetX);
-
-                        }
+                        // folderPath and folderInfo_Write are passed by value, so each child
+                        // builds its own path starting from this folder's target.
+                        ReadFolderStructure(iSavingType, subFolderInfo, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImapTarget, clientImapTargetChilkat, clientImapTargetX);
 
                     }
 
